@@ -4,7 +4,6 @@ using System.Linq;
 using System.Runtime.Serialization;
 using System.ServiceModel;
 using System.ServiceModel.Description;
-using System.Xml;
 
 namespace KactusDiscovery
 {
@@ -16,12 +15,11 @@ namespace KactusDiscovery
 
         public KnownTypesBehavior(OperationDescription operation) : base(operation)
         {
-            knownTypes = (operation.SyncMethod == null) ? new Type[0] : operation.SyncMethod
-                .GetCustomAttributes(typeof(ServiceKnownTypeAttribute), true)
+            knownTypes = operation.SyncMethod.GetCustomAttributes(typeof(ServiceKnownTypeAttribute), true)
                 .Cast<ServiceKnownTypeAttribute>().Select(a => a.Type).ToArray();
         }
 
-        public override XmlObjectSerializer CreateSerializer(Type type, XmlDictionaryString name, XmlDictionaryString ns, IList<Type> knownTypes)
+        public override XmlObjectSerializer CreateSerializer(Type type, string name, string ns, IList<Type> knownTypes)
         {
             return base.CreateSerializer(type, name, ns, knownTypes.Concat(this.knownTypes).ToList());
         }

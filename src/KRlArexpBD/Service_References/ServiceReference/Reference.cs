@@ -18,6 +18,7 @@ namespace KRlArexpBD.ServiceReference {
         object AS_DataRequest(string ProviderName, object[] Data);
         
         [System.ServiceModel.OperationContractAttribute(Action="http://kactus/IKRlArexpWCF/AS_GetProviderNames", ReplyAction="http://kactus/IKRlArexpWCF/AS_GetProviderNamesResponse")]
+        [System.ServiceModel.ServiceKnownTypeAttribute(typeof(object[]))]
         object AS_GetProviderNames();
         
         [System.ServiceModel.OperationContractAttribute(Action="http://kactus/IKRlArexpWCF/AS_GetParams", ReplyAction="http://kactus/IKRlArexpWCF/AS_GetParamsResponse")]

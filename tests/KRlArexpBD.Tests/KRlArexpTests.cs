@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -10,10 +11,16 @@ using Xunit;
 namespace KRlArexpBD.Tests
 {
     // Each test goes through KRlArexp as the COM host does, against the stand-in server started in-process.
-    public class KRlArexpTests
+    public class KRlArexpTests : IDisposable
     {
         static readonly int puerto = PuertoLibre();
         static ServiceHost host = KRlArexpWCF.Program.Iniciar(puerto);
+        readonly List<KRlArexp> abiertos = new List<KRlArexp>();
+
+        public void Dispose()
+        {
+            abiertos.ForEach(servidor => servidor.Dispose());
+        }
 
         static int PuertoLibre()
         {
@@ -24,10 +31,17 @@ namespace KRlArexpBD.Tests
             return libre;
         }
 
-        static KRlArexp Conectar(string usuario)
+        KRlArexp Abrir()
         {
             KRlArexp servidor = new KRlArexp();
             servidor.Set_Appserver("localhost", puerto.ToString());
+            abiertos.Add(servidor);
+            return servidor;
+        }
+
+        KRlArexp Conectar(string usuario)
+        {
+            KRlArexp servidor = Abrir();
             object datos;
             string error;
             servidor.ProgramLogin(new object[] { usuario }, out datos, out error);
@@ -67,8 +81,7 @@ namespace KRlArexpBD.Tests
         [Fact]
         public void ProgramLogin_devuelve_el_usuario_o_el_error()
         {
-            KRlArexp servidor = new KRlArexp();
-            servidor.Set_Appserver("localhost", puerto.ToString());
+            KRlArexp servidor = Abrir();
             object datos;
             string error;
             Assert.Equal(0, servidor.ProgramLogin(new object[] { "ana" }, out datos, out error));
@@ -225,8 +238,7 @@ namespace KRlArexpBD.Tests
         [Fact]
         public void Sesion_caida_con_ingreso_rechazado_da_el_error_del_ingreso()
         {
-            KRlArexp servidor = new KRlArexp();
-            servidor.Set_Appserver("localhost", puerto.ToString());
+            KRlArexp servidor = Abrir();
             object datos;
             string error;
             Assert.Equal(1, servidor.ProgramLogin(new object[] { "" }, out datos, out error));

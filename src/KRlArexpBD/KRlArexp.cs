@@ -282,13 +282,13 @@ namespace KRlArexpBD
             {
                 p_data_out = Convert.ToInt32(0);
                 p_txtError = ex.Message;
-                return Convert.ToInt32(0);
+                return Convert.ToInt32(1);
             }
             catch (TimeoutException ex)
             {
                 p_data_out = Convert.ToInt32(0);
                 p_txtError = ex.Message;
-                return Convert.ToInt32(0);
+                return Convert.ToInt32(1);
             }
             catch (Exception ex)
             {

@@ -256,13 +256,13 @@ namespace KRlArexpBD.Tests
         }
 
         [Fact]
-        public void ProgramLogin_con_la_sesion_caida_devuelve_0_y_el_error()
+        public void ProgramLogin_con_la_sesion_caida_devuelve_1_y_el_error()
         {
             KRlArexp servidor = Conectar("ana");
             Reiniciar();
             object datos;
             string error;
-            Assert.Equal(0, servidor.ProgramLogin(new object[] { "ana" }, out datos, out error));
+            Assert.Equal(1, servidor.ProgramLogin(new object[] { "ana" }, out datos, out error));
             Assert.NotEmpty(error);
         }
 

@@ -14,7 +14,7 @@ namespace KRlArexpWCF
         public static ServiceHost Iniciar(int puerto)
         {
             ServiceHost host = new ServiceHost(typeof(KRlArexpWCF));
-            ServiceEndpoint endpoint = host.AddServiceEndpoint(typeof(IKRlArexpWCF), new NetTcpBinding(SecurityMode.None),
+            ServiceEndpoint endpoint = host.AddServiceEndpoint(typeof(IKRlArexpWCF), new NetTcpBinding(SecurityMode.Transport),
                 "net.tcp://localhost:" + puerto + "/IKRlArexpWCF");
             KnownTypesBehavior.Aplicar(endpoint);
             host.Description.Behaviors.Find<ServiceDebugBehavior>().IncludeExceptionDetailInFaults = true;

@@ -9,7 +9,7 @@ namespace KRlArexpBD
     public interface IKRlArexp
     {
 
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
 
         int ProgramLogin(Object p_data_in, out Object p_data_out, out string p_txtError);
 

@@ -19,15 +19,15 @@ namespace KRlArexpBD
         Object g_data_out;
         string g_Txterror;
         string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
-        string g_valueA;
-        string g_valueB;
+        string g_host;
+        string g_port;
 
         public KRlArexp()
         {
         }
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1) { throw new System.Runtime.InteropServices.COMException(g_Txterror); }
         }
 
@@ -256,11 +256,11 @@ namespace KRlArexpBD
 
         #endregion
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            com = new ServiceWrapper<IKRlArexpWCF>(valueA, valueB).Channel;
+            g_host = host;
+            g_port = port;
+            com = new ServiceWrapper<IKRlArexpWCF>(host, port).Channel;
         }
 
         public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)

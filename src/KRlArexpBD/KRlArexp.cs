@@ -39,7 +39,7 @@ namespace KRlArexpBD
             try
             {
                 object lc_result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return (lc_result==null)?System.DBNull.Value:lc_result as object;
+                return (lc_result==null)?System.DBNull.Value:lc_result;
             }
             catch (FaultException ex)
             {
@@ -49,13 +49,13 @@ namespace KRlArexpBD
             {
                 InicializaServer();
                 object lc_result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return (lc_result == null) ? System.DBNull.Value : lc_result as object;
+                return (lc_result == null) ? System.DBNull.Value : lc_result;
             }
             catch (TimeoutException ex)
             {
                 InicializaServer();
                 object lc_result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return (lc_result == null) ? System.DBNull.Value : lc_result as object;
+                return (lc_result == null) ? System.DBNull.Value : lc_result;
             }
             catch (Exception ex)
             {
@@ -280,15 +280,15 @@ namespace KRlArexpBD
             }
             catch (CommunicationException ex)
             {
-                p_data_out = Convert.ToInt32(0);
+                p_data_out = 0;
                 p_txtError = ex.Message;
-                return Convert.ToInt32(1);
+                return 1;
             }
             catch (TimeoutException ex)
             {
-                p_data_out = Convert.ToInt32(0);
+                p_data_out = 0;
                 p_txtError = ex.Message;
-                return Convert.ToInt32(1);
+                return 1;
             }
             catch (Exception ex)
             {

@@ -268,9 +268,8 @@ namespace KRlArexpBD
             try
             {
                 g_data_in = p_data_in;
-                object[] ient = (object[])p_data_in;
                 object[] data_out;
-                Int32 my_result = com.ProgramLogin(ient, out data_out, out p_txtError);
+                Int32 my_result = com.ProgramLogin((object[])p_data_in, out data_out, out p_txtError);
                 p_data_out = data_out;
                 return my_result;
             }
@@ -330,8 +329,7 @@ namespace KRlArexpBD
         {
             try
             {
-                DateTime my_result = com.BuscarFechaServidor();
-                return my_result;
+                return com.BuscarFechaServidor();
             }
             catch (FaultException ex)
             {
@@ -381,9 +379,8 @@ namespace KRlArexpBD
         {
             try
             {
-                object[] lda = (object[])pArrPrograma;
                 object[] data_out;
-                com.BuscarPathProgramaArreglo(lda, pStParams, pStTipUsua, pStCodUsua, out data_out);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out data_out);
                 pDataOUT = data_out;
             }
             catch (FaultException ex)
@@ -408,9 +405,7 @@ namespace KRlArexpBD
         {
             try
             {
-                object[] lda = (object[])pDataIN;
-                Int32 my_result = com.GenerarRMT(lda);
-                return my_result;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -434,8 +429,7 @@ namespace KRlArexpBD
         {
             try
             {
-                object[] lda = (object[])pDataIN;
-                com.AsignaEmpresa(lda);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -459,9 +453,8 @@ namespace KRlArexpBD
         {
             try
             {
-                object[] lda = (object[])pDataIN;
                 object[] lda_result;
-                Int32 my_result = com.EjecutarSQL(lda, out lda_result, out pStError);
+                Int32 my_result = com.EjecutarSQL((object[])pDataIN, out lda_result, out pStError);
                 pDataOUT = lda_result;
                 return my_result;
             }
@@ -472,18 +465,16 @@ namespace KRlArexpBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                object[] lda = (object[])pDataIN;
                 object[] lda_result;
-                Int32 my_result = com.EjecutarSQL(lda, out lda_result, out pStError);
+                Int32 my_result = com.EjecutarSQL((object[])pDataIN, out lda_result, out pStError);
                 pDataOUT = lda_result;
                 return my_result;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                object[] lda = (object[])pDataIN;
                 object[] lda_result;
-                Int32 my_result = com.EjecutarSQL(lda, out lda_result, out pStError);
+                Int32 my_result = com.EjecutarSQL((object[])pDataIN, out lda_result, out pStError);
                 pDataOUT = lda_result;
                 return my_result;
             }
